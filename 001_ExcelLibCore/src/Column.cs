@@ -1,0 +1,47 @@
+using System.Drawing;
+
+namespace ExcelLib.Core
+{
+    /// <summary>
+    /// Field to describe a column
+    /// </summary>
+    public class Column : Field
+    {
+        /// <summary>
+        /// The excel blue accent 1 color
+        /// </summary>
+        private static readonly Color ExcelBlueAccent1 =
+            Color.FromArgb(68, 114, 196);
+
+        /// <summary>
+        /// Name of the column, stored as the value of the field
+        /// </summary>
+        public string ColumnName
+        {
+            get => Value?.ToString();
+            set => Value = value;
+        }
+
+        public static ExcelFormat DefaultFormat
+            => new ExcelFormat
+            {
+                FontColor = Color.White,
+                BackgroundColor = ExcelBlueAccent1
+            };
+
+
+        /// <summary>
+        /// Format applied to all fields of the column
+        /// </summary>
+        public ExcelColumnFormat ColumnFormat { get; set; }
+            = new();
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="Column"/> class.
+        /// </summary>
+        public Column() 
+        {
+            Format = DefaultFormat;
+        }
+    }
+}

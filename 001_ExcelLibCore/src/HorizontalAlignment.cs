@@ -1,0 +1,10 @@
+namespace ExcelLib.Core
+{
+    public enum HorizontalAlignment
+    {
+        Undefined = default,
+        Left,
+        Center,
+        Right
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace SimpleBackup.Core
+{
+    class BackupRecordIgnoreAttribute : Attribute
+    {
+        public BackupRecordIgnoreAttribute()
+        { 
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace SimpleBackup.Crawler
+{
+    public delegate void DirProcessedEvent(DirProcessedEventArgs dirEventArgs);
+}

@@ -1,0 +1,5 @@
+namespace SimpleBackup.Crawler
+{
+    public delegate void ExceptionEvent(ExceptionEventArgs exceptionEventArgs);
+
+}

@@ -1,0 +1,4 @@
+namespace SimpleBackup.Data
+{
+    public enum BackupOperation { Unknown, Normal, AdditionalOnly, Init, Remove, RestoreSettings}
+}

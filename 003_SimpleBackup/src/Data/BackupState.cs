@@ -1,0 +1,4 @@
+namespace SimpleBackup.Data
+{
+    public enum BackupState { Running, Finished }
+}

@@ -1,0 +1,4 @@
+namespace SimpleBackup.Encryption
+{
+    public enum EncryptionTool { TrueCrypt, VeraCrypt }
+}

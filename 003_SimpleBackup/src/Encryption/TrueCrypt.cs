@@ -1,0 +1,88 @@
+using SimpleBackup.Util;
+
+namespace SimpleBackup.Encryption
+{
+    public class TrueCrypt : IEncryption
+    {
+		private readonly ExternalProgram trueCryptApp;
+
+        public string DriveLetter { get; }
+
+        public string DriveLetterWithoutColon { get => DriveLetter.Substring(0, 1); }
+
+        public string? Password { get; set; } = null;
+
+        public bool Interactive { get; set; } = false;
+
+        public bool ForceUnmount { get; set; } = false;
+
+        public int ExitTimeoutMs { get; set; } = 5000;
+
+        public TrueCrypt(string driveLetter)
+        {
+            DriveLetter = driveLetter;
+
+            trueCryptApp = new ExternalProgram("TrueCrypt.exe", "TrueCrypt");
+
+            if (!trueCryptApp.Exists)
+                throw new InvalidOperationException("TrueCrypt.exe not found");
+        }
+
+        public void Mount(string? volume)
+        {
+            var startInfo = new System.Diagnostics.ProcessStartInfo(trueCryptApp.FullName);
+
+            if (volume != null)
+            {
+                startInfo.ArgumentList.Add("/v");
+                startInfo.ArgumentList.Add(volume);
+                startInfo.ArgumentList.Add("/q");
+            }
+
+            startInfo.ArgumentList.Add("/l");
+            startInfo.ArgumentList.Add(DriveLetterWithoutColon);
+
+            if (Password != null)
+            {
+                startInfo.ArgumentList.Add("/p");
+                startInfo.ArgumentList.Add(Password);
+            }
+
+            if (!Interactive)
+                startInfo.ArgumentList.Add("/s");
+
+            var process = System.Diagnostics.Process.Start(startInfo)!;
+
+            WaitForExit(process);
+        }
+
+        public void Unmount()
+        {
+            var arguments = string.Format(@"/d {0} {1} /q",
+                (DriveLetterWithoutColon ?? ""),
+                (!ForceUnmount && Interactive ? "" : "/f"));
+
+            var process = System.Diagnostics.Process.Start(trueCryptApp.FullName, arguments);
+            
+            WaitForExit(process);
+        }
+
+        private void WaitForExit(System.Diagnostics.Process process)
+        {
+            if (Interactive)
+            {
+                process.WaitForExit();
+            }
+            else
+            {
+                process.WaitForExit(ExitTimeoutMs);
+            }
+
+            if (!process.HasExited)
+            {
+                throw new InvalidOperationException(string.Format("TrueCrypt not yet terminated. I was waiting for {0} milliseconds.", ExitTimeoutMs));
+            }
+        }
+
+    }
+}

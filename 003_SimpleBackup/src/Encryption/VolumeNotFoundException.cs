@@ -1,0 +1,6 @@
+namespace SimpleBackup.Encryption;
+
+class VolumeNotFoundException : ArgumentException
+{
+    public VolumeNotFoundException(string message) : base(message) { }
+}

@@ -1,0 +1,19 @@
+namespace SimpleBackup.IO;
+
+public class DirectorySecuritySnapshot
+{
+	private readonly DirectoryInfo directory;
+	private readonly System.Security.AccessControl.DirectorySecurity security;
+
+	public DirectorySecuritySnapshot(DirectoryInfo directory)
+	{
+		this.directory = directory;
+		security = directory.GetAccessControl();
+		security.SetAccessRuleProtection(false, true);
+	}
+
+	public void RestoreAccessControl()
+	{
+		directory.SetAccessControl(security);
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace SimpleBackup.Users
+{
+    public interface IUserRunner : IDisposable
+    {
+        void Run(Action action);
+    }
+}

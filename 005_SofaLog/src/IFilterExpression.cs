@@ -1,0 +1,6 @@
+namespace Sofa.Log;
+
+public interface IFilterExpression
+{
+    bool Matches(FilterParams filterParams);
+}

@@ -1,0 +1,6 @@
+namespace Sofa.Log;
+
+public interface ILogManagerFilter
+{
+    Filter? Filter { get; set; }
+}

@@ -1,0 +1,49 @@
+using System.Text;
+
+namespace Sofa.Log;
+
+public class SimpleLogManager : ILogManager, ILogManagerFilter
+{
+    private readonly List<TextWriter> writers = new List<TextWriter>();
+    public Filter? Filter { get; set; } = new Filter();
+
+    public static SimpleLogManager CurrentLogManager
+    {
+        get
+        {
+            if (LogManager.CurrentLogManager is not SimpleLogManager simpleLogManager)
+                throw new ArgumentException("CurrentLogManager (" + LogManager.CurrentLogManager?.GetType().Name + ") is not a SimpleLogManager");
+            return simpleLogManager;
+        }
+    }
+    
+    public IEnumerable<TextWriter> Writers => writers;
+
+    public LoggerNames LoggerNames => new LoggerNames(loggerList.LoggerNames);
+
+    public ILogger GetLogger(string name) => loggerList.Add(new SimpleLogger(name, this));
+
+    
+    ~SimpleLogManager()
+    {
+        foreach (var writer in writers)
+        {
+            writer.Close();
+        }
+    }
+
+
+    public SimpleLogManager AddTarget(TextWriter writer)
+    {
+        writers.Add(writer);
+        return this;
+    }
+
+    public SimpleLogManager AddTarget(string fileName)
+    {
+        AddTarget(new StreamWriter(fileName, false, Encoding.UTF8));
+        return this;
+    }
+
+    private LoggerList loggerList = new LoggerList();
+}
