@@ -15,7 +15,6 @@ namespace ExcelLib.EPPlus
 
         public EPPlusWorkbook(FileInfo excelFile)
         {
-            ExcelPackage.LicenseContext = LicenseContext.Commercial;
             ExcelPackage = new ExcelPackage(excelFile);
             Worksheets = new EPPlusWorksheets(ExcelPackage.Workbook.Worksheets);
             ExcelFile = excelFile;

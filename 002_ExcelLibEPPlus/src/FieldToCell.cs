@@ -64,18 +64,18 @@ namespace ExcelLib.EPPlus
         {
             switch (alignment)
             {
-                case HorizontalAlignment.NoAlignment:
+                case HorizontalAlignment.Undefined:
                     break;
 
-                case HorizontalAlignment.AlignLeft:
+                case HorizontalAlignment.Left:
                     style.HorizontalAlignment = ExcelHorizontalAlignment.Left;
                     break;
 
-                case HorizontalAlignment.AlignCentered:
+                case HorizontalAlignment.Center:
                     style.HorizontalAlignment = ExcelHorizontalAlignment.Center;
                     break;
 
-                case HorizontalAlignment.AlignRight:
+                case HorizontalAlignment.Right:
                     style.HorizontalAlignment = ExcelHorizontalAlignment.Right;
                     break;
             }

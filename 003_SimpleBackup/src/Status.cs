@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using SimpleBackup.Data;
 using SimpleBackup.Core;
 using SimpleBackup.Crawler;
 

@@ -77,7 +77,7 @@ internal class SettingsRestorer
                                              {
                                                  SourceDirectory = new(strings[0]), 
                                                  TargetDirectory = new(strings[1]), 
-                                                 TargetVolumeLabel = new(strings[2])
+                                                 TargetVolumeLabel = strings[2]
                                              };
                       })
            .TakeRegex("({.*})",

@@ -3,7 +3,7 @@ using SimpleBackup.Util;
 
 namespace SimpleBackup.IO;
 
-public class FileLib
+public static class FileLib
 {
 	/// <summary>
 	/// Checks whether the given files are equal. Queries file length and hash code if not done yet.
@@ -75,7 +75,7 @@ public class FileLib
 	/// <param name="fileName"></param>
 	/// <param name="pattern"></param>
 	/// <returns></returns>
-	public static bool FileNameMatches(string fileName, string pattern)
+	public static bool FileNameMatches(this string fileName, string pattern)
 	{
 		if (string.IsNullOrWhiteSpace(fileName))
 			return false;
@@ -91,7 +91,7 @@ public class FileLib
 
 		bool fs(string pattern__)
 		{
-			var regex = RegexLib.WildCardToRegexPattern(pattern__);
+			var regex = RegexLib.WildCardToRegexPattern(pattern__, false);
 			return fileName.RegexMatches(regex);
 		}
 

@@ -30,7 +30,7 @@ namespace SimpleBackup.IO
 
                 targetDirectoryBaseBase.CreateIfNotExists();
 
-                targetDirectoryBaseBase.SetAccessControl(security => security.CurrentUserFullControl_EveryoneReadExecute(), includeInheritedExplicitRights: false);
+                targetDirectoryBaseBase.SetAccessControl(security => security.CurrentUserFullControl_EveryoneReadExecute(), force: false);
 
                 foreach (var parent in directory.ParentsUntil(targetDirectoryBaseBase))
                 {
@@ -41,7 +41,7 @@ namespace SimpleBackup.IO
 
                     if (parent.Exists)
                     {
-                        parent.SetAccessControl(security => security.EnableInheritance(), includeInheritedExplicitRights: false);
+                        parent.SetAccessControl(security => security.EnableInheritance(), force: false);
                     }
                 }
             }

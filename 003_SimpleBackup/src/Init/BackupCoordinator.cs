@@ -54,8 +54,8 @@ namespace SimpleBackup.Init
 
                 switch (CommandLineBackupOptions.BackupOperation)
                 {
-                    case BackupOperation.BackupNoPromptAllBackupCycles1:
-                    case BackupOperation.BackupNoPromptSelectedBackupCycles1:
+                    case BackupOperation.Normal:
+                    case BackupOperation.AdditionalOnly:
                         ShowStatistics(status);
                         break;
                 }

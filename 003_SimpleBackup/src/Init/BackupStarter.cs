@@ -89,7 +89,7 @@ class BackupStarter {
         BackupLocation[] backupLocations = GetBackupLocations(options, backupDrive, encryption);
         BackupCycles.AssertNoOtherBackupInProgress(backupLocations);
 
-        using BackupCycleToken _ = BackupCycles.GetToken(backupLocations);
+        using IDisposable _ = BackupCycles.GetToken(backupLocations);
 
         Backup[] backups = InitBackups(backupLocations, options, encryption, database, userRunner).ToArray();
 

@@ -6,7 +6,7 @@
  */
 using System.Linq;
 using System.Collections.Generic;
-using SimpleBackup.FileOperations;
+
 
 namespace SimpleBackup.FileFilter.RestrictionItems
 {

@@ -1,0 +1,8 @@
+namespace Sofa.CliArguments;
+
+public class OptionsException : Exception
+{
+    public OptionsException(string message) : base(message)
+    {
+    }
+}
