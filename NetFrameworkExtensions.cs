@@ -1,5 +1,5 @@
 // .NET APIs that the code calls and .NET Framework 4.8 lacks, supplied as C# 14 extension members
-// (linked into SimpleBackup and Sofa.Log; the viewer sees SimpleBackup's through InternalsVisibleTo).
+// (linked into SimpleBackup; the viewer and the tests see them through InternalsVisibleTo).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -9,11 +9,6 @@ using System.Text.RegularExpressions;
 
 static class NetFrameworkExtensions
 {
-    extension(Enum)
-    {
-        public static T Parse<T>(string value) where T : struct => (T)Enum.Parse(typeof(T), value);
-    }
-
     extension(Convert)
     {
         public static string ToHexString(byte[] bytes) => string.Concat(bytes.Select(b => b.ToString("X2")));

@@ -77,11 +77,11 @@ namespace SimpleBackup.Viewer
                     HoverPushout = 0,
                     Name = "Progress [%]",
                     Fill = new SolidColorPaint(SKColors.ForestGreen),
-                    DataLabelsFormatter = chartPoint => $"{chartPoint.PrimaryValue:n0}",
+                    DataLabelsFormatter = chartPoint => $"{chartPoint.Coordinate.PrimaryValue:n0}",
                     DataLabelsPosition = PolarLabelsPosition.End,
                     DataLabelsSize = dataLabelsSize,
                     DataLabelsPaint = new SolidColorPaint(SKColors.Red),
-                    TooltipLabelFormatter = SeriesFormatter(0),
+                    ToolTipLabelFormatter = SeriesFormatter(0),
                 },
                 new PieSeries<ObservableValue>(true, false)
                 {
@@ -91,7 +91,7 @@ namespace SimpleBackup.Viewer
                     Name = "Remaining [%]",
                     Fill = new SolidColorPaint(SKColors.LightBlue),
                     DataLabelsFormatter = ChartFormatter(),
-                    TooltipLabelFormatter = SeriesFormatter(0),
+                    ToolTipLabelFormatter = SeriesFormatter(0),
                 },
                 new PieSeries<ObservableValue>(true, false)
                 {
@@ -101,7 +101,7 @@ namespace SimpleBackup.Viewer
                     MaxRadialColumnWidth = 5,
                     Fill = new SolidColorPaint(SKColors.ForestGreen),
                     DataLabelsFormatter = ChartFormatter(),
-                    TooltipLabelFormatter = SeriesFormatter(3),
+                    ToolTipLabelFormatter = SeriesFormatter(3),
                 },
                 new PieSeries<ObservableValue>(true, false)
                 {
@@ -111,7 +111,7 @@ namespace SimpleBackup.Viewer
                     MaxRadialColumnWidth = 5,
                     Fill = new SolidColorPaint(SKColors.Red),
                     DataLabelsFormatter = ChartFormatter(),
-                    TooltipLabelFormatter = SeriesFormatter(3),
+                    ToolTipLabelFormatter = SeriesFormatter(3),
                 },
                 new PieSeries<ObservableValue>(true, false)
                 {
@@ -121,7 +121,7 @@ namespace SimpleBackup.Viewer
                     MaxRadialColumnWidth = 5,
                     Fill = new SolidColorPaint(SKColors.LightBlue),
                     DataLabelsFormatter = ChartFormatter(),
-                    TooltipLabelFormatter = SeriesFormatter(3),
+                    ToolTipLabelFormatter = SeriesFormatter(3),
                 }
             };
 
@@ -132,6 +132,6 @@ namespace SimpleBackup.Viewer
         }
 
         internal static Func<ChartPoint<ObservableValue, DoughnutGeometry, LabelGeometry>, string> ChartFormatter() => chartPoint => null;
-        internal static Func<ChartPoint<ObservableValue, DoughnutGeometry, LabelGeometry>, string> SeriesFormatter(int noOfDigits) => chartPoint => $"{chartPoint.Context.Series.Name} {chartPoint.PrimaryValue.ToString($"n{noOfDigits}")}";
+        internal static Func<ChartPoint<ObservableValue, DoughnutGeometry, LabelGeometry>, string> SeriesFormatter(int noOfDigits) => chartPoint => $"{chartPoint.Context.Series.Name} {chartPoint.Coordinate.PrimaryValue.ToString($"n{noOfDigits}")}";
     }
 }
