@@ -35,9 +35,14 @@ static class Program
         {
             return 0;
         }
-        catch (Exception exception) when (exception is OptionsException or IOException or ArgumentException)
+        catch (OptionsException exception)
         {
             log.Error(exception.Message);
+            return 1;
+        }
+        catch (Exception exception)
+        {
+            log.Error($"{exception.GetType()}: {exception.Message}");
             return 1;
         }
         finally

@@ -8,8 +8,7 @@ public class ArgumentParser
 
     /// <summary>
     /// Calls the handler of each key in the order of the arguments. A word after a key that is no
-    /// key itself is the key's value if the handler reads it; an unknown key takes it along. The
-    /// other words go together to the <see cref="OptionKeys.Keyless"/> option, and
+    /// key itself is the key's value if the handler reads it. The other words go together to the <see cref="OptionKeys.Keyless"/> option, and
     /// <see cref="OptionKeys.Empty"/> is called when there are no arguments at all.
     /// </summary>
     public void Parse(Arguments arguments, Options options)
@@ -41,10 +40,6 @@ public class ArgumentParser
             else if (ExceptionOnUnknownOption)
             {
                 throw new OptionsException("Unknown option: " + word);
-            }
-            else if (next != null)
-            {
-                i++;
             }
         }
 
