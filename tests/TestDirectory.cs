@@ -29,7 +29,7 @@ public sealed class TestDirectory : IDisposable
     /// </summary>
     public (int ExitCode, string Output) Run(params string[] args)
     {
-        var startInfo = new ProcessStartInfo("mono", $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SimpleBackupViewer.exe")}\" " + string.Join(" ", args.Select(arg => $"\"{arg}\"")))
+        var startInfo = new ProcessStartInfo("mono", $"\"{Path.Combine(Path.GetDirectoryName(new Uri(typeof(TestDirectory).Assembly.CodeBase).LocalPath)!, "SimpleBackupViewer.exe")}\" " + string.Join(" ", args.Select(arg => $"\"{arg}\"")))
         {
             UseShellExecute = false,
             RedirectStandardOutput = true,
