@@ -45,24 +45,6 @@ static class Program
             log.Error($"{exception.GetType()}: {exception.Message}");
             return 1;
         }
-        finally
-        {
-            CloseLogTargets();
-        }
-    }
-
-    /// <summary>
-    /// Flushes and closes the log targets while their streams are still open.
-    /// </summary>
-    private static void CloseLogTargets()
-    {
-        if (LogManager.CurrentLogManager is SimpleLogManager simpleLogManager)
-        {
-            foreach (var writer in simpleLogManager.Writers)
-            {
-                writer.Close();
-            }
-        }
     }
 
     private static int Backup(string[] args)

@@ -28,7 +28,8 @@ public class SimpleLogManager : ILogManager, ILogManagerFilter
     {
         foreach (var writer in writers)
         {
-            writer.Close();
+            // At exit the runtime may have finalized a file target's stream already.
+            try { writer.Close(); } catch (ObjectDisposedException) { }
         }
     }
 
