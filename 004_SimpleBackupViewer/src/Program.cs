@@ -65,18 +65,16 @@ static class Program
 
         if (!options.OpenGui)
         {
-            return RunBackup(coordinator, status, () => { });
+            return RunBackup(coordinator, status);
         }
 
         var mainForm = new MainForm(status, options.HideGui, options.QuitGui);
-        int exitCode = 0;
-        var backupThread = new Thread(() => exitCode = RunBackup(coordinator, status, () =>
+        if (options.HideConsole)
         {
-            if (options.HideConsole)
-            {
-                mainForm.Invoke(mainForm.HideConsole);
-            }
-        }));
+            mainForm.HideConsole();
+        }
+        int exitCode = 0;
+        var backupThread = new Thread(() => exitCode = RunBackup(coordinator, status));
         backupThread.Start();
         Application.Run(mainForm);
 
@@ -86,11 +84,11 @@ static class Program
         return exitCode;
     }
 
-    private static int RunBackup(BackupCoordinator coordinator, Status status, Action beforeStartingBackup)
+    private static int RunBackup(BackupCoordinator coordinator, Status status)
     {
         try
         {
-            coordinator.Start(status, beforeStartingBackup);
+            coordinator.Start(status, () => { });
             return 0;
         }
         catch (Exception exception)

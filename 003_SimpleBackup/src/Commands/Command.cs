@@ -24,6 +24,7 @@ namespace SimpleBackup.Commands
                 new Option { OptionKeys = OptionKeys.Keyless, OnOption = optionArgs => Arguments = optionArgs.Value!.SplitConsiderDoubleQuotes() },
                 new Option { OptionKeys = new("-h", "-help"), OnOption = optionArgs => ShowHelp(optionArgs.OptionHelp), OptionHelp = "shows help" }
             };
+            options.Add(new GlobalOptions().Options);
             new ArgumentParser { ExceptionOnUnknownOption = true }.Parse(new Sofa.CliArguments.Arguments { AsArray = args }, options);
             Run();
         }
