@@ -1,6 +1,6 @@
 /*
  * Stand-in for the two Windows calls that ConsoleWindow makes (kernel32 GetConsoleWindow, user32
- * ShowWindow), which Mono on Linux lacks. Mapped by <dllmap> in SimpleBackupViewer.exe.config.
+ * ShowWindow), which Mono on Linux lacks. Mapped by <dllmap> in the viewer's App.config.
  * There is one pretend console window; ShowWindow keeps its state and returns whether it was
  * visible before, as the Windows call does.
  */
