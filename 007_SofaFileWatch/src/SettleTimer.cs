@@ -7,7 +7,7 @@ public class SettleTimer
 {
     private readonly List<Timer> timers = new();
 
-    public TimeSpan Period { get; set; } = TimeSpan.FromSeconds(1);
+    public TimeSpan Period { get; } = TimeSpan.FromSeconds(1);
 
     public void PeriodicallyProcess(SettledFileWatcher watcher)
     {

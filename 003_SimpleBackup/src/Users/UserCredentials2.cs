@@ -30,7 +30,5 @@ namespace SimpleBackup.Users
                 ? new UserCredentials2(Environment.MachineName, user, password)
                 : new UserCredentials2(user.Substring(0, backslash), user.Substring(backslash + 1), password);
         }
-
-        public override string ToString() => $@"{Domain}\{UserName}";
     }
 }
