@@ -28,6 +28,7 @@ public class CliArgumentsTests
         Assert.Equal(new[] { "a b", "c", "" }, "\"a b\" c \"\"".SplitConsiderDoubleQuotes());
         Assert.Equal(new[] { "s=D:\\my data", "sim" }, Parse("--source \"D:\\my data\" --sim"));
         Assert.Equal(new[] { "sim", "keyless=x \"y z\"" }, Parse("x --sim \"y z\""));
+        Assert.Equal(new[] { "s=a", "sim", "keyless=b" }, Parse("--sim b -s a"));
         Assert.Equal(new[] { "keyless=value status" }, Parse("--unknown value status"));
         Assert.Equal(new[] { "empty" }, Parse(""));
         Assert.Equal("Unknown option: --unknown", Assert.Throws<OptionsException>(() => Parse("--unknown", true)).Message);
@@ -52,7 +53,7 @@ public class CliArgumentsTests
     [Fact]
     public void BackupOptions()
     {
-        var options = new CommandLineBackupOptions(new[] { "-s", @"D:\Data", "-t", @"P:\Backup", "--sim", "--no-of-files", "-1", "--gui", "--hidegui" });
+        var options = new CommandLineBackupOptions(new[] { "-s", @"D:\Data", "-t", @"P:\Backup", "--sim", "--no-of-files", "-1", "--hidegui", "--gui" });
         Assert.Equal(@"D:\Data", options.SourceDirectory);
         Assert.Equal(@"P:\Backup", options.TargetDirectoryBase);
         Assert.True(options.Simulate && options.OpenGui && options.HideGui);
