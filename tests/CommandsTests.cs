@@ -56,4 +56,32 @@ public class CommandsTests
 
         Assert.Equal(new[] { file.FullName }, reported);
     }
+
+    [Fact]
+    public void SettledFileWatcherDropsVanishedFilesAndGoesOnAfterAFailedHandler()
+    {
+        using var test = new TestDirectory();
+        using var standardWatcher = new StandardFileSystemWatcher(test.Directory, true);
+        var watcher = new SettledFileWatcher(standardWatcher) { SettleTime = TimeSpan.FromMilliseconds(300) };
+        var reported = new List<string>();
+        watcher.Changed += (_, e) =>
+        {
+            reported.Add(e.Name);
+            if (reported.Count == 1) throw new IOException("locked");
+        };
+        standardWatcher.EnableRaisingEvents = true;
+
+        test.File("a.txt", "a");
+        test.File("b.txt", "b");
+        File.Delete(test.File("gone.tmp", "x").FullName);
+        for (int i = 0; i < 50 && reported.Count < 2; i++)
+        {
+            Thread.Sleep(100);
+            watcher.ProcessSettledFiles();
+        }
+        Thread.Sleep(500);
+        watcher.ProcessSettledFiles();
+
+        Assert.Equal(new[] { "a.txt", "b.txt" }, reported.OrderBy(name => name));
+    }
 }

@@ -90,10 +90,11 @@ public class ProgramTests
     {
         using var home = new TestDirectory();
         var source = home.Directory.CreateSubdirectory("src");
-        home.File(".config/SimpleBackup2/SourceTarget/Default.txt", $"[Source]\n{source.FullName}\n[LocalBackup]\n{home.Directory.FullName}/local\n[Backup]\n/backup\n");
+        home.File(".config/SimpleBackup2/SourceTarget/Default.txt", $"[Source]\n{source.FullName}\n[LocalBackup]\n{home.Directory.FullName}/local\n[Backup]\n{home.Directory.FullName}/backup\n");
         home.File("src/a.txt", "a");
         string targetBase = "local" + source.FullName;
         home.File($"{targetBase}/2024-01-02_03-04-05/a.txt", "a");
+        home.File($"backup{source.FullName}/2024-01-03_03-04-05/a.txt", "a");
         home.File($"{targetBase}/_additional/a.txt.siba-0CC175B9C0F1B6A831C399E269772661", "a");
 
         home.WorkingDirectory = source;
@@ -101,6 +102,7 @@ public class ProgramTests
 
         Assert.Contains($"- backed up: {home.Directory.FullName}/{targetBase}/2024-01-02_03-04-05/a.txt", output);
         Assert.Contains($"- committed: {home.Directory.FullName}/{targetBase}/_additional/a.txt.siba-", output);
+        Assert.Contains($"- backed up: {home.Directory.FullName}/backup{source.FullName}/2024-01-03_03-04-05/a.txt", output);
 
         home.File(".config/SimpleBackup2/SourceTarget/Default.txt", "[Source]\n/a\n");
         Assert.Contains("Section 'Backup' must contain one directory", home.Run("commit", "a.txt").Output);

@@ -7,7 +7,8 @@ namespace Sofa.FileWatch;
 /// <summary>
 /// Reports a file once it has stopped changing: the events of a <see cref="StandardFileSystemWatcher"/>
 /// are held until no further event for that file came within <see cref="SettleTime"/>, then
-/// <see cref="Changed"/> or <see cref="Moved"/> is raised once.
+/// <see cref="Changed"/> or <see cref="Moved"/> is raised once, if the path is then an existing file.
+/// An exception of a handler is logged, and the next file is reported.
 /// </summary>
 public class SettledFileWatcher
 {
@@ -44,8 +45,20 @@ public class SettledFileWatcher
             {
                 continue;
             }
+            if (!File.Exists(pair.Key))
+            {
+                log.Debug($"Settled, but no file (anymore): {pair.Key}");
+                continue;
+            }
             log.Debug($"Settled: {pair.Key}");
-            (pair.Value.Moved ? Moved : Changed)?.Invoke(this, pair.Value.EventArgs);
+            try
+            {
+                (pair.Value.Moved ? Moved : Changed)?.Invoke(this, pair.Value.EventArgs);
+            }
+            catch (Exception exception)
+            {
+                log.Error($"{pair.Key}: {exception.GetType()}: {exception.Message}");
+            }
         }
     }
 

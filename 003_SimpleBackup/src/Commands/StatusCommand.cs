@@ -1,4 +1,5 @@
 using SimpleBackup.Core;
+using SimpleBackup.Init;
 using SimpleBackup.IO;
 
 namespace SimpleBackup.Commands
@@ -13,7 +14,7 @@ namespace SimpleBackup.Commands
 
         protected override void Run()
         {
-            var locations = LocalBackupLocations().Select(location => location.ToAdditionalBackupLocation()).ToArray();
+            var locations = new SourceTargetPairFileReader(Settings.SourceTargetPairFileDefault).GetSections().ToAllBackupLocations().Select(location => location.ToAdditionalBackupLocation()).ToArray();
             foreach (var file in Files())
             {
                 Console.WriteLine(file.FullName);
