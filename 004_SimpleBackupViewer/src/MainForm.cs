@@ -245,11 +245,13 @@ public partial class MainForm : Form
 
     private void SetTrayIconText()
     {
-        this.trayIcon.Text = new[]
+        string text = new[]
         {
                 "SimpleBackup",
                 BackupLocationText
-            }.NotEmpty().NewLineDelimitedString();
+            }.NotEmpty().NewLineDelimitedString()!;
+        // NotifyIcon.Text takes at most 63 characters on .NET Framework.
+        this.trayIcon.Text = text.Substring(0, Math.Min(text.Length, 63));
     }
 
     private void ErrorsLabel_Click(object sender, EventArgs e)

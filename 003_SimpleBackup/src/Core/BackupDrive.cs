@@ -23,7 +23,7 @@ namespace SimpleBackup.Core
             this.hardDisks = hardDisks;
         }
 
-        public BackupLocation AdjustDriveLetter(BackupLocation backupLocation) => new(backupLocation.Source, AdjustDriveLetter(backupLocation.Backup));
+        public BackupLocation AdjustDriveLetter(BackupLocation backupLocation) => new(backupLocation.Source, AdjustDriveLetter(backupLocation.Backup)) { RelativeDirectory = backupLocation.RelativeDirectory };
 
         private DirectoryInfo AdjustDriveLetter(DirectoryInfo backupDirectory)
         {            

@@ -26,7 +26,7 @@ public class DirectoryDeleter
 		{
 			try
 			{
-				file.Attributes = FileAttributes.Normal;
+				if (file.IsReadOnly) file.IsReadOnly = false;
 				file.Delete();
 				FilesPassed++;
 			}

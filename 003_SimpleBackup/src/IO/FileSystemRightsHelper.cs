@@ -41,7 +41,8 @@ public static class FileSystemRightsHelper
 	}
 
 	/// <summary>
-	/// Compares the explicit rules of the directory with those the current (backup) user expects.
+	/// Compares the rules of the directory, explicit and inherited (a target below the directory whose rights
+	/// were set only inherits them), with those the current (backup) user expects.
 	/// </summary>
 	public static CheckTargetDirectoryRightsResult CheckTargetDirectoryRights(DirectoryInfo directory)
 	{
@@ -51,7 +52,7 @@ public static class FileSystemRightsHelper
 	}
 
 	private static IEnumerable<string> RuleStrings(DirectorySecurity security) =>
-		security.GetAccessRules(true, false, typeof(SecurityIdentifier)).Cast<FileSystemAccessRule>()
+		security.GetAccessRules(true, true, typeof(SecurityIdentifier)).Cast<FileSystemAccessRule>()
 			.Select(rule => $"{AccountName(rule.IdentityReference)}: {rule.AccessControlType} {rule.FileSystemRights}");
 
 	private static string AccountName(IdentityReference identity)
