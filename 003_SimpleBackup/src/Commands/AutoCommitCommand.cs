@@ -12,7 +12,7 @@ namespace SimpleBackup.Commands
 
         protected override void Run()
         {
-            var locations = LocalBackupLocations().ToArray();
+            var locations = Sections().ToLocalBackupLocations().ToArray();
             using var committers = new Committers(locations.Select(location => new TentativeCommitter(location)));
             var watchCommitters = new WatchCommitters(locations.Select(location => new WatchCommit(location, committers)));
             watchCommitters.Start();

@@ -38,10 +38,10 @@ namespace SimpleBackup.Commands
         }
 
         /// <summary>
-        /// The local backup locations of the default source/target file.
+        /// The sections of the default source/target file.
         /// </summary>
-        protected static IEnumerable<BackupLocation> LocalBackupLocations() =>
-            new SourceTargetPairFileReader(Settings.SourceTargetPairFileDefault).GetSections().ToLocalBackupLocations();
+        protected static BackupLocationSections Sections() =>
+            new SourceTargetPairFileReader(Settings.SourceTargetPairFileDefault).GetSections();
 
         /// <summary>
         /// The files the arguments name, relative to the current directory, wildcards allowed.

@@ -10,7 +10,7 @@ namespace SimpleBackup.Commands
 
         protected override void Run()
         {
-            using var committers = new Committers(LocalBackupLocations().Select(location => new Committer(location)));
+            using var committers = new Committers(Sections().ToLocalBackupLocations().Select(location => new Committer(location)));
             foreach (var file in Files())
             {
                 committers.Backup(file);

@@ -1,5 +1,4 @@
 using SimpleBackup.Core;
-using SimpleBackup.Init;
 using SimpleBackup.IO;
 
 namespace SimpleBackup.Commands
@@ -14,7 +13,7 @@ namespace SimpleBackup.Commands
 
         protected override void Run()
         {
-            var locations = new SourceTargetPairFileReader(Settings.SourceTargetPairFileDefault).GetSections().ToAllBackupLocations().Select(location => location.ToAdditionalBackupLocation()).ToArray();
+            var locations = Sections().ToAllBackupLocations().Select(location => location.ToAdditionalBackupLocation()).ToArray();
             foreach (var file in Files())
             {
                 Console.WriteLine(file.FullName);
