@@ -141,6 +141,8 @@ public class BackupEngineTests
         size.MarkFilesToBeDeleted(backupFiles);
         Assert.Equal(new[] { false, true }, backupFiles.PreviousBackupFiles.Select(file => file.ToBeDeleted[size]));
         Assert.Null(RestrictionItem.CreateFromKeyValue("s", "3 tb"));
+        Assert.False(new RestrictionStatement("a.txt/dd:2").StatementValid);
+        Assert.Single(new RestrictionStatement("a.txt/d/d").RestrictionItems);
     }
 
     [Fact]
@@ -159,6 +161,21 @@ public class BackupEngineTests
         Assert.Equal(("VeraCrypt", "S123", "Partition2"), (logPart.BackupHardDisk!.EncryptionTool, logPart.BackupHardDisk.SerialNo, logPart.BackupHardDisk.Volume));
     }
 
+    private class Sizes
+    {
+        public int Count { get; set; }
+        public long Size { get; set; }
+    }
+
+    [Fact]
+    public void IntegersWithGroupSeparatorsRoundTrip()
+    {
+        var converter = new SimpleBackup.Util.FormatIntegerConverter();
+        string json = JsonConvert.SerializeObject(new Sizes { Count = 1234, Size = 5678901234 }, converter);
+        var read = JsonConvert.DeserializeObject<Sizes>(json, converter)!;
+        Assert.Equal((1234, 5678901234L), (read.Count, read.Size));
+    }
+
     [Fact]
     public void DatabaseAddUpdateRemove()
     {
@@ -169,11 +186,11 @@ public class BackupEngineTests
         database.Add(record);
         record.TargetVolumeLabel = "Disk2";
         database.Update(record);
-        database.AddIfNotExists(new BackupHardDisk { SerialNo = "S1", Volume = "Partition1" });
+        database.AddIfNotExists(new BackupHardDisk { SerialNo = "S1", Volume = "Partition1", PasswordEncrypted = "E1" });
 
         var reopened = new Database(settingsFile);
         Assert.Equal("Disk2", Assert.Single(reopened.BackupRecords).TargetVolumeLabel);
-        Assert.Equal("S1", Assert.Single(reopened.KnownBackupHardDisks()).SerialNo);
+        Assert.Equal(("S1", "E1"), (Assert.Single(reopened.KnownBackupHardDisks()).SerialNo, reopened.KnownBackupHardDisks().Single().PasswordEncrypted));
         reopened.Remove(reopened.BackupRecords.Single());
         Assert.Empty(new Database(settingsFile).BackupRecords);
     }
@@ -207,5 +224,9 @@ public class BackupEngineTests
 
         Assert.Single(backup.ToAdditionalBackupLocation().Target!.GetFiles("a.txt.siba-*"));
         Assert.Equal(1, backupCopy.Statistics.NoOfFiles);
+
+        File.WriteAllText(committed.Directory!.File("a.txt.bak.siba-0CC175B9C0F1B6A831C399E269772661").FullName, "a");
+        Assert.Single(new AdditionalBackup(local.ToAdditionalBackupLocation()).GetBackupFiles(source.File("a.txt")));
+        Assert.Equal(local.GetHashCode(), new BackupLocation(source.FullName + "/", local.Backup.FullName).GetHashCode());
     }
 }

@@ -24,6 +24,27 @@ public class LibrariesTests
 
         var read = ExcelTableReader.TableWithHeadersFrom(new EPPlusWorkbook(file).Worksheets["Files"]);
         Assert.True(read.EqualTo(table));
+
+        workbook.Worksheets["Other"].ToString();
+        workbook.Worksheets.Remove("Files");
+        workbook.Worksheets["Last"].ToString();
+        Assert.Equal("Last", workbook.Worksheets[1].Worksheet.Name);
+    }
+
+    [Fact]
+    public void SerializedTableKeepsTypesAndLineBreaks()
+    {
+        using var test = new TestDirectory();
+        var table = new DataTable2();
+        table.Columns.AddIfNotExists("Text", "Flag", "Size", "Price");
+        table.Rows.Add("a\rb", true, 3L, 2.5m);
+        table.Rows.Add("c", false, 4L, 1m);
+        table.Rows.First().By(table)["New"] = new Field { Value = "d" };
+        table.SerializeTo(test.File("table.txt").FullName);
+
+        var read = TableSerializer.DeserializeFrom(test.File("table.txt").FullName);
+        Assert.Equal(new object[] { "a\rb", true, 3L, 2.5m, "d" }, read.Rows.First().Select(field => field.Value));
+        Assert.Equal("New", read.Columns.Last().ColumnName);
     }
 
     [Fact]
@@ -40,5 +61,27 @@ public class LibrariesTests
 
         Assert.Equal("warn" + Environment.NewLine, writer.ToString());
         Assert.Contains("App", logManager.LoggerNames.ToString() ?? "");
+    }
+
+    [Fact]
+    public void AnUnusedLogManagerLeavesTheConsoleOpen()
+    {
+        var original = Console.Out;
+        var console = new StringWriter();
+        Console.SetOut(console);
+        try
+        {
+            var thread = new Thread(() => new SimpleLogManager().AddTarget(Console.Out));
+            thread.Start();
+            thread.Join();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Console.Out.WriteLine("still open");
+        }
+        finally
+        {
+            Console.SetOut(original);
+        }
+        Assert.Equal("still open" + Environment.NewLine, console.ToString());
     }
 }

@@ -38,6 +38,10 @@ public class MainFormTests
         Assert.Equal("0", LabelText(form, "errorsLabel"));
         Assert.Equal("100/40/0.003", LabelText(form, "diskLabel"));
         Assert.StartsWith("Running\n", LabelText(form, "currentFileLabel"));
+
+        var chart = (Control)typeof(MainForm).GetField("statusChart", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(form)!;
+        chart.Size = new System.Drawing.Size(200, 150);
+        Assert.Equal(40d, chart.GetType().GetProperty("DiskUsed")!.GetValue(chart));
     }
 
     [Fact]

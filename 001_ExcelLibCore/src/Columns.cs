@@ -26,7 +26,7 @@ namespace ExcelLib.Core
             int i = 0;
             foreach (Column column in list)
             {
-                if (column.Value.ToString() == fieldName)
+                if (column.ColumnName == fieldName)
                     return i;
                 i++;
             }

@@ -94,6 +94,14 @@ namespace ExcelLib.Core
         {
             if (ValueFormat == null) ValueFormat = otherFormat.ValueFormat;
             if (WrapText == null) WrapText = otherFormat.WrapText;
+            if (FontColor == null) FontColor = otherFormat.FontColor;
+            if (FontBold == null) FontBold = otherFormat.FontBold;
+            if (BackgroundColor == null) BackgroundColor = otherFormat.BackgroundColor;
+            if (Formula == null) Formula = otherFormat.Formula;
+            if (Hyperlink == null) Hyperlink = otherFormat.Hyperlink;
+            if (Comment == null) Comment = otherFormat.Comment;
+            if (commentAuthor == null) commentAuthor = otherFormat.commentAuthor;
+            if (HorizontalAlignment == HorizontalAlignment.Undefined) HorizontalAlignment = otherFormat.HorizontalAlignment;
         }
 
 
@@ -130,7 +138,7 @@ namespace ExcelLib.Core
                 WrapText = first?.WrapText ?? second?.WrapText ?? false,
                 Formula = first?.Formula ?? second?.Formula,
                 Hyperlink = first?.Hyperlink ?? second?.Hyperlink,
-                CommentAuthor = first?.CommentAuthor ?? second?.CommentAuthor,
+                CommentAuthor = first?.commentAuthor ?? second?.CommentAuthor,
                 Comment = first?.Comment ?? second?.Comment,
                 HorizontalAlignment = 
                 (first?.HorizontalAlignment ?? HorizontalAlignment.Undefined) 

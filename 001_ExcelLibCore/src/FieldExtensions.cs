@@ -27,7 +27,7 @@ namespace ExcelLib.Core
         public T this[string columnName]
         {
             get => fields[IndexOf(columnName)];
-            set => fields[icolumns.Columns.IndexOf(columnName)] = value;
+            set => fields[IndexOf(columnName)] = value;
         }
 
         private int IndexOf(string columnName)

@@ -53,23 +53,25 @@ namespace ExcelLib.Core
         /// <summary>
         /// Encodes the string, therefore only one row of file needed
         /// to store one line of string (even after line feeds) 
-        /// (needed if string fields contain \n n \r\n)
+        /// (needed if string fields contain \n, \r or \r\n)
         /// </summary>
         private static string EncodeString(string s)
         {
             return s.Replace("\r\n", "***CRLF***")
-                .Replace("\n", "***LF***");
+                .Replace("\n", "***LF***")
+                .Replace("\r", "***CR***");
         }
 
         /// <summary>
         /// Decodes string, therefore only one row of file needed 
         /// to store one line of string (even after line feeds)
-        /// (needed if string fields contain \n n \r\n)
+        /// (needed if string fields contain \n, \r or \r\n)
         /// </summary>
         private static string DecodeString(string s)
         {
             return s.Replace("***CRLF***", "\r\n")
-                .Replace("***LF***", "\n");
+                .Replace("***LF***", "\n")
+                .Replace("***CR***", "\r");
         }
 
 
@@ -126,6 +128,12 @@ namespace ExcelLib.Core
                     return double.Parse(value.ToString());
                 case "Int32":
                     return int.Parse(value.ToString());
+                case "Int64":
+                    return long.Parse(value.ToString());
+                case "Decimal":
+                    return decimal.Parse(value.ToString());
+                case "Boolean":
+                    return bool.Parse(value.ToString());
                 case "DateTime":
                     return DateTime.FromBinary(long.Parse(value.ToString()));
                 case "":

@@ -54,7 +54,8 @@ namespace ExcelLib.EPPlus
             // Using YetAnotherStackOverFlow:
             // * https://stackoverflow.com/questions/17600023/epplus-what-is-the-correct-way-to-delete-a-worksheet
             excelWorksheets.Delete(excelWorksheets.First(worksheet => worksheet.Name == worksheetName));
-            worksheetList.Remove(worksheetName);
+            // Rebuilt, so that a worksheet added later does not take the freed place in the order
+            worksheetList = worksheetList.Where(pair => pair.Key != worksheetName).ToDictionary(pair => pair.Key, pair => pair.Value);
         }
 
         public int Count()
@@ -64,7 +65,7 @@ namespace ExcelLib.EPPlus
 
         public void SetOrder(params string[] worksheetNames)
         {
-            var orderedList = new List<string>(worksheetNames.Where(worksheetName => Exists(worksheetName)));
+            var orderedList = new List<string>(worksheetNames.Select(TrimWorksheetName).Where(worksheetName => Exists(worksheetName)).Distinct());
             foreach (var name in worksheetList.Keys)
             {
                 if (!orderedList.Contains(name))

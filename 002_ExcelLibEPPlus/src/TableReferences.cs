@@ -54,7 +54,7 @@ namespace ExcelLib.EPPlus
                 if (currentRow == row) return rowIndex;
                 ++rowIndex;
             }
-            throw new ArgumentException("Row not found");
+            return -1;
         }
     }
 }

@@ -49,7 +49,14 @@ namespace SimpleBackup.Viewer
 
         public double DiskSize { get; set; }
 
-        public StatusChart() => this.InitGauge();
+        public StatusChart()
+        {
+            this.InitGauge();
+            this.Percentage = 0;
+            this.DiskSize = 100;
+            this.DiskUsed = 0;
+            this.BackedUp = 0;
+        }
 
         protected override void OnSizeChanged(EventArgs e)
         {
@@ -124,11 +131,6 @@ namespace SimpleBackup.Viewer
                     ToolTipLabelFormatter = SeriesFormatter(3),
                 }
             };
-
-            this.Percentage = 0;
-            this.DiskSize = 100;
-            this.DiskUsed = 0;
-            this.BackedUp = 0;
         }
 
         internal static Func<ChartPoint<ObservableValue, DoughnutGeometry, LabelGeometry>, string> ChartFormatter() => chartPoint => null;

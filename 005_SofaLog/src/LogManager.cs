@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.Runtime.CompilerServices;
 
 namespace Sofa.Log;
 
@@ -15,6 +16,7 @@ public class LogManager
     
     public static ILogger GetLogger(string name) => CurrentLogManager.GetLogger(name);
 
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public static ILogger GetCurrentClassLogger()
     {
         string name = new StackTrace().GetFrame(1).GetMethod().DeclaringType.FullName;

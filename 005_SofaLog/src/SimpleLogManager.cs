@@ -26,7 +26,8 @@ public class SimpleLogManager : ILogManager, ILogManagerFilter
     
     ~SimpleLogManager()
     {
-        foreach (var writer in writers)
+        // The console writer is shared by the whole process, so it stays open.
+        foreach (var writer in writers.Where(writer => writer != Console.Out))
         {
             // At exit the runtime may have finalized a file target's stream already.
             try { writer.Close(); } catch (ObjectDisposedException) { }

@@ -76,7 +76,7 @@ public class AdditionalBackup
         DirectoryInfo targetDirectory = BackupLocation.GetTargetDirectory(sourceFile);
 
         return targetDirectory.Exists
-            ? targetDirectory.GetFiles(sourceFile.Name + "*.siba-*")
+            ? targetDirectory.GetFiles(sourceFile.Name + ".siba-*")
             : Array.Empty<FileInfo>();
     }
 

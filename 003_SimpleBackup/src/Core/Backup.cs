@@ -132,10 +132,16 @@ public class Backup
         crawler.ThrowExceptions = options.ThrowExceptions;
         Statistics.StartTime = backupDateTime;
 
-        crawler.Start();
+        try
+        {
+            crawler.Start();
+        }
+        finally
+        {
+            backupFileListWriter.Close();
+        }
 
         Statistics.StopTime = DateTime.Now;
-        backupFileListWriter.Close();
 
         log.Info(Statistics.ToString());
         log.Info("Backup done");

@@ -76,7 +76,7 @@ namespace SimpleBackup.Core
         public override bool Equals(object? obj) => obj is BackupCopyLocation other ? this.Equals(other) : base.Equals(obj);
         public static bool operator ==(BackupLocation? left, BackupLocation? right) => Equal(left, right);
         public static bool operator !=(BackupLocation? left, BackupLocation? right) => !Equal(left, right);
-        public override int GetHashCode() => this.Source.GetHashCode() ^ this.Target!.GetHashCode() ^ this.TargetBase!.GetHashCode();
+        public override int GetHashCode() => FileSystemInfoComparer.Instance.GetHashCode(this.Source) ^ FileSystemInfoComparer.Instance.GetHashCode(this.Target!) ^ FileSystemInfoComparer.Instance.GetHashCode(this.TargetBase!);
         
         public override string ToString() => "Source: " + this.Source.FullName + ", Backup: " + this.Backup.FullName;
     }

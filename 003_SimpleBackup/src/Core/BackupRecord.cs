@@ -102,7 +102,7 @@ namespace SimpleBackup.Core
 
         public int CompareTo(BackupRecord? other)
         {
-            return this.GetHashCode() - other!.GetHashCode();
+            return this.GetHashCode().CompareTo(other!.GetHashCode());
         }
 
         public static BackupRecord CreateEmpty()

@@ -143,6 +143,7 @@ internal class Database
         row.By(volumeTable)["SerialNo"].Value = backupHardDisk.SerialNo;
         row.By(volumeTable)[volumeWorksheetName].Value = backupHardDisk.Volume;
         row.By(volumeTable)["EncryptionTool"].Value = backupHardDisk.EncryptionTool;
+        row.By(volumeTable)["PasswordEncrypted"].Value = backupHardDisk.PasswordEncrypted;
         volumeTable.TableWithHeadersTo(workbook.Worksheets[volumeWorksheetName]);
 
         Save();

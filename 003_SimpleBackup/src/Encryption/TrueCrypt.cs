@@ -51,7 +51,7 @@ namespace SimpleBackup.Encryption
             if (!Interactive)
                 startInfo.ArgumentList.Add("/s");
 
-            var process = System.Diagnostics.Process.Start(startInfo)!;
+            using var process = System.Diagnostics.Process.Start(startInfo)!;
 
             WaitForExit(process);
         }
@@ -62,7 +62,7 @@ namespace SimpleBackup.Encryption
                 (DriveLetterWithoutColon ?? ""),
                 (!ForceUnmount && Interactive ? "" : "/f"));
 
-            var process = System.Diagnostics.Process.Start(trueCryptApp.FullName, arguments);
+            using var process = System.Diagnostics.Process.Start(trueCryptApp.FullName, arguments);
             
             WaitForExit(process);
         }

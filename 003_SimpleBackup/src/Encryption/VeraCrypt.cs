@@ -50,7 +50,7 @@ namespace SimpleBackup.Encryption
             if(!Interactive)
                 startInfo.ArgumentList.Add("/s");
 			
-            var process = System.Diagnostics.Process.Start(startInfo)!;
+            using var process = System.Diagnostics.Process.Start(startInfo)!;
 			
             WaitForExit(process);
         }
@@ -61,7 +61,7 @@ namespace SimpleBackup.Encryption
                 (DriveLetterWithoutColon ?? ""),
                 (!ForceUnmount && Interactive ? "" : "/f"));
 			
-            var process = System.Diagnostics.Process.Start(VeraCryptApp.FullName, arguments);
+            using var process = System.Diagnostics.Process.Start(VeraCryptApp.FullName, arguments);
 			
             WaitForExit(process);
         }

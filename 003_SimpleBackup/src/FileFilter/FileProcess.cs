@@ -127,7 +127,7 @@ namespace SimpleBackup.FileFilter
         private string DoCommand(string command, FileInfo sourceFile, out int exitCode)
         {
             string expandedCommand = ExpandCommandArguments(command);
-            var process = new OtherUserProcess
+            using var process = new OtherUserProcess
             {
                 StartInfo = new ProcessStartInfo
                 {

@@ -60,6 +60,11 @@ public class RestrictionStatement
     private void AddPeriodFullParameter(string itemString)
     {
         var matches = itemString.RegexEnumerate(@"\/(.):([^\/]*)").ToArray();
+        if (matches.Length < 2)
+        {
+            StatementValid = false;
+            return;
+        }
         var key = matches[0];
         var value = matches[1];
 
@@ -84,6 +89,11 @@ public class RestrictionStatement
     {
         // e.g. /d
         var key = periodString.RegexMatch(@"\/(.)")!;
+
+        if (restrictionItems.ContainsKey(key))
+        {
+            return;
+        }
 
         var item = RestrictionItem.CreateFromKeyValue(key, null);
 

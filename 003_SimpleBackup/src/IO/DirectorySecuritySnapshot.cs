@@ -9,7 +9,7 @@ public class DirectorySecuritySnapshot
 	{
 		this.directory = directory;
 		security = directory.GetAccessControl();
-		security.SetAccessRuleProtection(false, true);
+		security.SetAccessRuleProtection(security.AreAccessRulesProtected, true);
 	}
 
 	public void RestoreAccessControl()

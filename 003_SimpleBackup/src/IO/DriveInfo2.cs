@@ -33,6 +33,7 @@ public class DriveInfo2
 			return null;
 		IntPtr pszString;
 		ret = SHGetNameFromIDList(pidl, SIGDN.PARENTRELATIVEEDITING, out pszString);
+		Marshal.FreeCoTaskMem(pidl);
 		if (ret == 0)
 		{
 			var s = Marshal.PtrToStringUni(pszString);

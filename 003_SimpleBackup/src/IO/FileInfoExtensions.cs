@@ -217,7 +217,7 @@ public static class FileInfoExtensions
 			using var fileStream = File.Open(file.FullName, FileMode.Open);
 			return fileStream.CanWrite;
 		}
-		catch (UnauthorizedAccessException)
+		catch (Exception exception) when (exception is UnauthorizedAccessException or IOException)
 		{
 			return false;
 		}

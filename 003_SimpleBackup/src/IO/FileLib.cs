@@ -40,8 +40,8 @@ public static class FileLib
 		if (fileA.Length != fileB.Length)
 			return false;
 
-		var reader1 = new BinaryReader(new FileStream(fileA.FullName, FileMode.Open, FileAccess.Read));
-		var reader2 = new BinaryReader(new FileStream(fileB.FullName, FileMode.Open, FileAccess.Read));
+		using var reader1 = new BinaryReader(new FileStream(fileA.FullName, FileMode.Open, FileAccess.Read));
+		using var reader2 = new BinaryReader(new FileStream(fileB.FullName, FileMode.Open, FileAccess.Read));
 		try
 		{
 			int count;

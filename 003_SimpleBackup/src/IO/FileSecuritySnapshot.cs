@@ -9,7 +9,7 @@ public class FileSecuritySnapshot
 	{
 		this.file = file;
 		security = file.GetAccessControl();
-		security.SetAccessRuleProtection(false, true);
+		security.SetAccessRuleProtection(security.AreAccessRulesProtected, true);
 	}
 
 	public void RestoreAccessControl()

@@ -44,8 +44,9 @@ namespace SimpleBackup.IO
             var partitionSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_DiskPartition").Get().GetEnumerator();
             partitionSearcher.MoveNext();
 
-            var serialNoSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_PhysicalMedia").Get().GetEnumerator();
-            serialNoSearcher.MoveNext();
+            // Win32_PhysicalMedia.Tag is the DeviceID of the disk drive, e.g. \\.\PHYSICALDRIVE0
+            var serialNos = new ManagementObjectSearcher("SELECT * FROM Win32_PhysicalMedia").Get().Cast<ManagementObject>()
+                .ToDictionary(physicalMedia => physicalMedia["Tag"].ToString(), physicalMedia => physicalMedia["SerialNumber"]?.ToString().Trim(), StringComparer.OrdinalIgnoreCase);
 
             var hardDisks = new ManagementObjectSearcher("SELECT * FROM Win32_DiskDrive").Get().Cast<ManagementObject>()
                 .Select(managementObject =>
@@ -58,14 +59,13 @@ namespace SimpleBackup.IO
                     {
                         Model = managementObject["Model"].ToString().Trim(),
                         Type = (managementObject["InterfaceType"]).ToString().Trim(),
-                        SerialNo = serialNoSearcher.Current["SerialNumber"].ToString().Trim(),
+                        SerialNo = serialNos.TryGetValue(managementObject["DeviceID"].ToString(), out var serialNo) ? serialNo : null,
                         PhysicalDriveNo = physicalDriveNo,
                         PartitionNumbers = partitionNumbers,
                         Partitions = partitions,
                     };
 
                     partitionSearcher.MoveNext();
-                    serialNoSearcher.MoveNext();
 
                     return hardDisk;
                 }).ToArray(); ;
@@ -79,7 +79,7 @@ namespace SimpleBackup.IO
         private static int[] GetPartitionNumbers(int physicalDriveNo)
             => new ManagementObjectSearcher("SELECT * FROM Win32_DiskDriveToDiskPartition").Get().Cast<ManagementObject>()
                 .Where(managementObject => GetPhysicalDriveNo(managementObject["Antecedent"]) == physicalDriveNo)
-                .Select(managementObject => int.Parse(Regex.Match(managementObject["Dependent"].ToString(), @"Partition #(\d)").Groups[1].Value))
+                .Select(managementObject => int.Parse(Regex.Match(managementObject["Dependent"].ToString(), @"Partition #(\d{1,2})").Groups[1].Value))
                 .ToArray();
 
         private static Partition[] GetPartitions(int physicalDriveNo)

@@ -113,7 +113,12 @@ class BackupStarter {
             CancellationTokenSource cancellationTokenSource = new();
             PeriodicTask.Run(TimeSpan.FromSeconds(10), cancellationTokenSource.Token, () => UpdateDatabaseBackupRecord(throwExceptions: false));
 
-            userRunner.Run(() => backup.Do(status.CancellationToken));
+            try {
+                userRunner.Run(() => backup.Do(status.CancellationToken));
+            } catch {
+                cancellationTokenSource.Cancel();
+                throw;
+            }
 
             void UpdateDatabaseBackupRecord(bool throwExceptions) {
                 try {

@@ -41,7 +41,7 @@ namespace SimpleBackup.Util
 
         public static T[] Subarray<T>(this T[] data, int index, int length)
         {
-            int realLength = Math.Min(data.Length, length);
+            int realLength = Math.Min(data.Length - index, length);
             T[] result = new T[realLength];
             Array.Copy(data, index, result, 0, realLength);
             return result;

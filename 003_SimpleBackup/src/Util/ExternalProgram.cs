@@ -70,11 +70,11 @@ namespace SimpleBackup.Util
             // when the key or value is missing, and both the machine and user keys may yield.
             value = Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\Microsoft\Windows\CurrentVersion\App Paths\" + fileName, "", null);
             if (value != null)
-                yield return (string)value;
+                yield return Path.GetDirectoryName(((string)value).Trim('"'));
 
             value = Registry.GetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\App Paths\" + fileName, "", null);
             if (value != null)
-                yield return (string)value;
+                yield return Path.GetDirectoryName(((string)value).Trim('"'));
         }
     }
 }

@@ -1,6 +1,6 @@
 /*
  * Newtonsoft.Json converter that writes int and long values as JSON strings with current-culture
- * group separators, and reads such a string back with long.Parse.
+ * group separators, and reads such a string back, separators allowed, as the requested type.
  */
 using Newtonsoft.Json;
 
@@ -34,9 +34,9 @@ namespace SimpleBackup.Util
         public override object? ReadJson(JsonReader reader, Type objectType, object? existingValue, JsonSerializer serializer)
         {
             // Expects the token to be a JSON string. The value is parsed with long.Parse, which
-            // uses the current culture.
+            // uses the current culture and accepts its group separators.
             string str = (string)serializer.Deserialize(reader)!;
-            return long.Parse(str);
+            return Convert.ChangeType(long.Parse(str, System.Globalization.NumberStyles.Number), objectType);
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace SimpleBackup.Util
         /// <param name="value">Either int or long</param>
         public override void WriteJson(JsonWriter writer, object? value, JsonSerializer serializer)
         {
-            long l = (long)value!;
+            long l = Convert.ToInt64(value);
             // The "n0" format adds group separators and no decimals, so 1234567 is written as
             // "1,234,567" under en-US.
             serializer.Serialize(writer, l.ToString("n0"));

@@ -2,7 +2,8 @@
  * Starts a program from a copy of StartInfo and blocks until it exits, then stores its exit code.
  * When credentials were set on the current thread, the process is started with that user name and
  * password inside RunImpersonated, using the identity held in currentUser. Otherwise it starts
- * directly. Credentials and identity are thread-static, so each thread sees its own setting.
+ * directly. Credentials are thread-static, so each thread sees its own setting; the identity is the
+ * process's, taken once.
  */
 using System.Diagnostics;
 using System.Security.Principal;
@@ -10,9 +11,9 @@ using SimpleBackup.Users;
 
 namespace SimpleBackup.Util
 {
-    public class OtherUserProcess
+    public class OtherUserProcess : IDisposable
     {
-        [ThreadStatic] private static readonly WindowsIdentity currentUser = WindowsIdentity.GetCurrent();
+        private static readonly WindowsIdentity currentUser = WindowsIdentity.GetCurrent();
         [ThreadStatic] private static UserCredentials2? otherUserCredentials = null;
 
         /// <summary>
@@ -57,6 +58,7 @@ namespace SimpleBackup.Util
                 psi.UserName = otherUserCredentials.UserName;
                 psi.PasswordInClearText = otherUserCredentials.Password;
             }
+            process.Dispose();
             process = new Process
             {
                 StartInfo = psi
@@ -69,5 +71,7 @@ namespace SimpleBackup.Util
         }
 
         public void WaitForExit(int timeoutMs) => process.WaitForExit(timeoutMs);
+
+        public void Dispose() => process.Dispose();
     }
 }

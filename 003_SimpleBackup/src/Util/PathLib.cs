@@ -53,9 +53,9 @@ namespace SimpleBackup.Util
             string baseDirectoryLower = baseDirectory.FullName.ToLower();
             string fileOrDirectoryLower = fileOrDirectory.FullName.ToLower();
 
-            // A prefix test on the lowercased full paths, so the base directory itself counts as
-            // within.
-            return fileOrDirectoryLower.StartsWith(baseDirectoryLower);
+            // A prefix test on the lowercased full paths, each ending in a separator, so the base
+            // directory itself counts as within and a sibling such as "Data2" of "Data" does not.
+            return (fileOrDirectoryLower.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar).StartsWith(baseDirectoryLower.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar);
         }
 
         public static void CheckWithinSubDirectories(DirectoryInfo baseDirectory, FileSystemInfo fileOrDirectory)
