@@ -14,7 +14,7 @@ public class RestrictionPeriodWeekly : RestrictionPeriod
     protected override bool SamePeriod(DateTime dateA, DateTime dateB)
     {
         Calendar calendar = DateTimeFormatInfo.CurrentInfo.Calendar;
-        return dateA.Year == dateB.Year &&
+        return Math.Abs((dateA - dateB).TotalDays) < 7 &&
                 calendar.GetWeekOfYear(dateA, CalendarWeekRule.FirstFullWeek, DayOfWeek.Monday) ==
                 calendar.GetWeekOfYear(dateB, CalendarWeekRule.FirstFullWeek, DayOfWeek.Monday);
     }
