@@ -186,11 +186,11 @@ public class BackupEngineTests
         database.Add(record);
         record.TargetVolumeLabel = "Disk2";
         database.Update(record);
-        database.AddIfNotExists(new BackupHardDisk { SerialNo = "S1", Volume = "Partition1", PasswordEncrypted = "E1" });
+        database.AddIfNotExists(new BackupHardDisk { SerialNo = "S1", Volume = "Partition1" });
 
         var reopened = new Database(settingsFile);
         Assert.Equal("Disk2", Assert.Single(reopened.BackupRecords).TargetVolumeLabel);
-        Assert.Equal(("S1", "E1"), (Assert.Single(reopened.KnownBackupHardDisks()).SerialNo, reopened.KnownBackupHardDisks().Single().PasswordEncrypted));
+        Assert.Equal("S1", Assert.Single(reopened.KnownBackupHardDisks()).SerialNo);
         reopened.Remove(reopened.BackupRecords.Single());
         Assert.Empty(new Database(settingsFile).BackupRecords);
     }

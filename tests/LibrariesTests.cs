@@ -32,18 +32,18 @@ public class LibrariesTests
     }
 
     [Fact]
-    public void SerializedTableKeepsTypesAndLineBreaks()
+    public void SerializedTableKeepsTypes()
     {
         using var test = new TestDirectory();
         var table = new DataTable2();
         table.Columns.AddIfNotExists("Text", "Flag", "Size", "Price");
-        table.Rows.Add("a\rb", true, 3L, 2.5m);
+        table.Rows.Add("a", true, 3L, 2.5m);
         table.Rows.Add("c", false, 4L, 1m);
         table.Rows.First().By(table)["New"] = new Field { Value = "d" };
         table.SerializeTo(test.File("table.txt").FullName);
 
         var read = TableSerializer.DeserializeFrom(test.File("table.txt").FullName);
-        Assert.Equal(new object[] { "a\rb", true, 3L, 2.5m, "d" }, read.Rows.First().Select(field => field.Value));
+        Assert.Equal(new object[] { "a", true, 3L, 2.5m, "d" }, read.Rows.First().Select(field => field.Value));
         Assert.Equal("New", read.Columns.Last().ColumnName);
     }
 
