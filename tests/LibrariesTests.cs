@@ -25,9 +25,9 @@ public class LibrariesTests
         var read = ExcelTableReader.TableWithHeadersFrom(new EPPlusWorkbook(file).Worksheets["Files"]);
         Assert.True(read.EqualTo(table));
 
-        workbook.Worksheets["Other"].ToString();
+        _ = workbook.Worksheets["Other"];
         workbook.Worksheets.Remove("Files");
-        workbook.Worksheets["Last"].ToString();
+        _ = workbook.Worksheets["Last"];
         Assert.Equal("Last", workbook.Worksheets[1].Worksheet.Name);
     }
 

@@ -15,8 +15,10 @@ public class MainFormTests
     private static void Tick(MainForm form) =>
         typeof(MainForm).GetMethod("RefreshTimer_Tick", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(form, new object[] { form, EventArgs.Empty });
 
-    private static string LabelText(MainForm form, string name) =>
-        ((Control)typeof(MainForm).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(form)!).Text;
+    private static Control FormControl(MainForm form, string name) =>
+        (Control)typeof(MainForm).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(form)!;
+
+    private static string LabelText(MainForm form, string name) => FormControl(form, name).Text;
 
     [Fact]
     public void LabelsShowTheStatus()
@@ -39,7 +41,7 @@ public class MainFormTests
         Assert.Equal("100/40/0.003", LabelText(form, "diskLabel"));
         Assert.StartsWith("Running\n", LabelText(form, "currentFileLabel"));
 
-        var chart = (Control)typeof(MainForm).GetField("statusChart", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(form)!;
+        var chart = FormControl(form, "statusChart");
         chart.Size = new System.Drawing.Size(200, 150);
         Assert.Equal(40d, chart.GetType().GetProperty("DiskUsed")!.GetValue(chart));
     }
