@@ -8,12 +8,6 @@ namespace ExcelLib.Core
     public class Column : Field
     {
         /// <summary>
-        /// The excel blue accent 1 color
-        /// </summary>
-        private static readonly Color ExcelBlueAccent1 =
-            Color.FromArgb(68, 114, 196);
-
-        /// <summary>
         /// Name of the column, stored as the value of the field
         /// </summary>
         public string ColumnName
@@ -26,7 +20,7 @@ namespace ExcelLib.Core
             => new ExcelFormat
             {
                 FontColor = Color.White,
-                BackgroundColor = ExcelBlueAccent1
+                BackgroundColor = ExcelColors.BlueAccent1
             };
 
 

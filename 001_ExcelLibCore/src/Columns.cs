@@ -60,7 +60,7 @@ namespace ExcelLib.Core
             var columnNames = new SortedList<string, object>();
             foreach (Column column in this)
             {
-                int i = default;
+                int i = 0;
                 while (columnNames.ContainsKey(NumberedColumnName(column, i)))
                     i++;
                 column.ColumnName = NumberedColumnName(column, i);

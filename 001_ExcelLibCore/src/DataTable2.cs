@@ -51,7 +51,6 @@ namespace ExcelLib.Core
         public bool EqualTo(DataTable2 otherTable)
         {
             int noRows = Rows.Count();
-            int noColumns = Columns.Count();
 
             if (this.Rows.Count() != otherTable.Rows.Count())
                 return false;

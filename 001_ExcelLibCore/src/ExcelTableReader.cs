@@ -74,7 +74,7 @@ namespace ExcelLib.Core
             {
                 for (int columnNo = 0; columnNo < noOfColumns; columnNo++)
                 {
-                    var columnName = string.Format($"Header{columnNo + 1}");
+                    var columnName = $"Header{columnNo + 1}";
                     table.Columns.Add(columnName);
                 }
             }
@@ -83,7 +83,7 @@ namespace ExcelLib.Core
                  excelRowNo < FirstDataRow + noOfDataRows; excelRowNo++)
             {
                 var dataRow = GetRow(worksheet, excelRowNo, noOfColumns);
-                table.Rows.AddEnum(dataRow.Cast<object>());
+                table.Rows.AddEnum(dataRow);
             }
         }
 

@@ -28,7 +28,7 @@ namespace ExcelLib.Core
         public void Add(params object[] fieldValues)
         {
             CheckInnerValuesNotEnumeration(fieldValues);
-            AddEnum(fieldValues.Cast<object>());
+            AddEnum(fieldValues);
         }
 
         /// <summary>

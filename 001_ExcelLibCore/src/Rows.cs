@@ -16,7 +16,7 @@ namespace ExcelLib.Core
         public Row Add(params object[] fieldValues)
         {
             CheckInnerValuesNotEnumeration(fieldValues);
-            return AddEnum(fieldValues.Cast<object>());
+            return AddEnum(fieldValues);
         }
 
         public virtual Row AddEnum(IEnumerable<object> fieldValues)

@@ -34,9 +34,9 @@ namespace ExcelLib.Core
                                 writer.WriteLine(dateTime.ToBinary());
                                 break;
                             }
-                        case string x:
+                        case string text:
                             {
-                                writer.WriteLine(EncodeString(x));
+                                writer.WriteLine(EncodeString(text));
                                 break;
                             }
                         default:
