@@ -34,15 +34,13 @@ namespace ExcelLib.EPPlus
 
         public ExcelRange HeaderRange()
         {
-            var range = Worksheet.Cells[properties.HeaderRow, properties.FirstColumn, properties.HeaderRow, properties.FirstColumn + table.Columns.Count() - 1];
-            return range;
+            return Worksheet.Cells[properties.HeaderRow, properties.FirstColumn, properties.HeaderRow, properties.FirstColumn + table.Columns.Count() - 1];
         }
 
         public ExcelRange DataRange(string columnName)
         {
             var columnNo = ColumnNumber(columnName);
-            var range = Worksheet.Cells[properties.FirstDataRow, columnNo, properties.LastDataRow, columnNo];
-            return range;
+            return Worksheet.Cells[properties.FirstDataRow, columnNo, properties.LastDataRow, columnNo];
         }
 
         public ExcelRange DataRange(Column column)

@@ -22,8 +22,7 @@ namespace ExcelLib.EPPlus
         {
             int columnIndex = Table.Columns.IndexOf(columnValue);
             if (columnIndex == -1) return noRef;
-            string reference = ExcelCellBase.GetAddress(Writer_.HeaderRow, columnIndex + Writer_.FirstColumn);
-            return reference;
+            return ExcelCellBase.GetAddress(Writer_.HeaderRow, columnIndex + Writer_.FirstColumn);
         }
 
         public string At(Row row, string columnValue)
@@ -32,18 +31,14 @@ namespace ExcelLib.EPPlus
             if (rowIndex == -1) return noRef;
             int columnIndex = Table.Columns.IndexOf(columnValue);
             if (columnIndex == -1) return noRef;
-            string reference = ExcelCellBase.GetAddress(rowIndex + Writer_.FirstDataRow, columnIndex + Writer_.FirstColumn);
-            return reference;
-
+            return ExcelCellBase.GetAddress(rowIndex + Writer_.FirstDataRow, columnIndex + Writer_.FirstColumn);
         }
 
         public string At(string columnValue)
         {
             int columnIndex = Table.Columns.IndexOf(columnValue);
             if (columnIndex == -1) return noRef;
-            string reference = ExcelCellBase.GetAddressCol(columnIndex + Writer_.FirstColumn, false);
-            return reference;
-
+            return ExcelCellBase.GetAddressCol(columnIndex + Writer_.FirstColumn, false);
         }
 
         private int IndexOf(Row row)

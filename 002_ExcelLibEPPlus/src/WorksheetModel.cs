@@ -31,7 +31,7 @@ namespace ExcelLib.EPPlus
         public bool ApplyTo(DataTable2 table)
         {
             bool hasChanged = false;
-            if (!ColumnNamesAallInB(Columns, table.Columns))
+            if (!ColumnNamesAllInB(Columns, table.Columns))
             {
                 table.Columns.AddIfNotExists(Columns.ToArray());
                 hasChanged = true;
@@ -56,7 +56,7 @@ namespace ExcelLib.EPPlus
             return hasChanged;
         }
 
-        private static bool ColumnNamesAallInB(Columns columnsA, Columns columnsB)
+        private static bool ColumnNamesAllInB(Columns columnsA, Columns columnsB)
         {
             var sortedB = Sort(columnsB);
             return columnsA.All(columnA => sortedB.ContainsKey(columnA.ColumnName));
