@@ -14,7 +14,7 @@ public class Status
     public BackupStatistics CurrentStatistics { get; set; }
 
     [JsonIgnore]
-    public IEnumerable<ExceptionEventArgs> Errors => StatisticsList.SelectMany(statisticsList => statisticsList.Errors);
+    public IEnumerable<ExceptionEventArgs> Errors => StatisticsList.SelectMany(statistics => statistics.Errors);
 
     public CancellationToken CancellationToken => cts.Token;
 

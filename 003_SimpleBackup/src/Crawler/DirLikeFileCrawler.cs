@@ -19,9 +19,9 @@ public class DirLikeFileCrawler : FileCrawler
     /// </summary>
     public DirLikeFileCrawler(DirectoryInfo workingDirectory, string dirLikeArgument)
     {
-        string[] pliteredArgument = dirLikeArgument.Split('\\');
+        string[] splitArgument = dirLikeArgument.Split('\\');
 
-        if (pliteredArgument.Length == 0)
+        if (splitArgument.Length == 0)
         {
             throw new ArgumentException("No argument found");
         }
@@ -36,14 +36,14 @@ public class DirLikeFileCrawler : FileCrawler
         if (!startDirectory.Exists)
         {
 
-            if (pliteredArgument.Length == 1)
+            if (splitArgument.Length == 1)
             {
                 searchPattern = dirLikeArgument;
                 startDirectory = workingDirectory;
             }
             else
             {
-                searchPattern = pliteredArgument[^1];
+                searchPattern = splitArgument[^1];
                 
                 string startDirectoryArgument = dirLikeArgument[..^(searchPattern.Length + 1)];
 

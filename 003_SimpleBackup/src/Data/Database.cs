@@ -45,7 +45,7 @@ internal class Database
                             .Select(row => new BackupHardDisk
                                  {
                                      SerialNo = row.By(volumeTable)["SerialNo"].Value?.ToString(), 
-                                     Volume = row.By(volumeTable)[volumeWorksheetName].Value?.ToString(), 
+                                     Volume = row.By(volumeTable)["Volume"].Value?.ToString(), 
                                      EncryptionTool = row.By(volumeTable)["EncryptionTool"].Value?.ToString(), 
                                      PasswordEncrypted = row.By(volumeTable)["PasswordEncrypted"].Value?.ToString()
                                  })
@@ -141,7 +141,7 @@ internal class Database
 
         var row = volumeTable.Rows.Add();
         row.By(volumeTable)["SerialNo"].Value = backupHardDisk.SerialNo;
-        row.By(volumeTable)[volumeWorksheetName].Value = backupHardDisk.Volume;
+        row.By(volumeTable)["Volume"].Value = backupHardDisk.Volume;
         row.By(volumeTable)["EncryptionTool"].Value = backupHardDisk.EncryptionTool;
         row.By(volumeTable)["PasswordEncrypted"].Value = backupHardDisk.PasswordEncrypted;
         volumeTable.TableWithHeadersTo(workbook.Worksheets[volumeWorksheetName]);
@@ -156,7 +156,7 @@ internal class Database
             return;
 
         row.By(volumeTable)["SerialNo"].Value = backupHardDisk.SerialNo;
-        row.By(volumeTable)[volumeWorksheetName].Value = backupHardDisk.Volume;
+        row.By(volumeTable)["Volume"].Value = backupHardDisk.Volume;
         row.By(volumeTable)["EncryptionTool"].Value = backupHardDisk.EncryptionTool;
         row.By(volumeTable)["PasswordEncrypted"].Value = backupHardDisk.PasswordEncrypted;
         volumeTable.TableWithHeadersTo(workbook.Worksheets[volumeWorksheetName]);
@@ -174,7 +174,7 @@ internal class Database
     {
         var volumeModel = new WorksheetModel(volumeWorksheetName)
                          .AddColumn("SerialNo", 20)
-                         .AddColumn(volumeWorksheetName, 20)
+                         .AddColumn("Volume", 20)
                          .AddColumn("EncryptionTool", 20)
                          .AddColumn("PasswordEncrypted", 20);
 

@@ -4,7 +4,7 @@ namespace SimpleBackup.Encryption
 {
     public class VeraCrypt : IEncryption
     {
-        private readonly ExternalProgram VeraCryptApp;
+        private readonly ExternalProgram veraCryptApp;
 
         public string DriveLetter { get; }
 
@@ -21,15 +21,15 @@ namespace SimpleBackup.Encryption
         public VeraCrypt(string driveLetter)
         {
             DriveLetter = driveLetter;
-            VeraCryptApp = new ExternalProgram("VeraCrypt.exe", "VeraCrypt");
+            veraCryptApp = new ExternalProgram("VeraCrypt.exe", "VeraCrypt");
 
-            if(!VeraCryptApp.Exists)
+            if(!veraCryptApp.Exists)
                 throw new InvalidOperationException("VeraCrypt.exe not found");
         }
 
         public void Mount(string? volume)
         {
-            var startInfo = new System.Diagnostics.ProcessStartInfo(VeraCryptApp.FullName);
+            var startInfo = new System.Diagnostics.ProcessStartInfo(veraCryptApp.FullName);
 
             if(volume != null)
             {
@@ -61,7 +61,7 @@ namespace SimpleBackup.Encryption
                 (DriveLetterWithoutColon ?? ""),
                 (!ForceUnmount && Interactive ? "" : "/f"));
 			
-            using var process = System.Diagnostics.Process.Start(VeraCryptApp.FullName, arguments);
+            using var process = System.Diagnostics.Process.Start(veraCryptApp.FullName, arguments);
 			
             WaitForExit(process);
         }

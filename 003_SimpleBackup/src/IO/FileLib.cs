@@ -89,22 +89,21 @@ public static class FileLib
 
 		pattern = pattern.TrimEnd('.');
 
-		bool fs(string pattern__)
+		bool matches(string wildcardPattern)
 		{
-			var regex = RegexLib.WildCardToRegexPattern(pattern__, false);
+			var regex = RegexLib.WildCardToRegexPattern(wildcardPattern, false);
 			return fileName.RegexMatches(regex);
 		}
 
-		if (fs(pattern))
+		if (matches(pattern))
 			return true;
 
 		// Strip .* at the end and try again...
 
-		var p = pattern;
-		while (p.EndsWith(".*"))
+		while (pattern.EndsWith(".*"))
 		{
-			p = p[..^2];
-			if (fs(p))
+			pattern = pattern[..^2];
+			if (matches(pattern))
 				return true;
 		}
 

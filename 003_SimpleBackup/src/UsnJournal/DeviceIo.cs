@@ -55,7 +55,7 @@ namespace SimpleBackup.UsnJournal
 
         public ReadUsnJournalResult ReadUsnJournal(long startUsn, uint reasonMask)
         {
-            var s = new Win32Api.READ_USN_JOURNAL_DATA
+            var readUsnJournalData = new Win32Api.READ_USN_JOURNAL_DATA
             {
                 StartUsn = startUsn,
                 ReasonMask = reasonMask,
@@ -65,7 +65,7 @@ namespace SimpleBackup.UsnJournal
             };
             // Copies the request into the unmanaged buffer; true frees what the previous copy held
             // before overwriting it.
-            Marshal.StructureToPtr(s, readUsnJournalDataBuffer, true);
+            Marshal.StructureToPtr(readUsnJournalData, readUsnJournalDataBuffer, true);
 
             bool success = Win32Api.DeviceIoControl(usnJournalRootHandle, Win32Api.FSCTL_READ_USN_JOURNAL, readUsnJournalDataBuffer,
                     readUsnJournalDataSize, dataBuffer, bufferSize, out uint outBytesReturned, IntPtr.Zero);
@@ -76,8 +76,7 @@ namespace SimpleBackup.UsnJournal
                 long nextUsn = Marshal.ReadInt64(dataBuffer, 0);
                 // ToArray walks the records now, while dataBuffer still holds this call's output;
                 // a lazy walk would read whatever a later call wrote there.
-                var result = new ReadUsnJournalResult(ReadUsnJournal_(outBytesReturned).ToArray(), nextUsn);
-                return result;
+                return new ReadUsnJournalResult(ReadUsnJournal_(outBytesReturned).ToArray(), nextUsn);
             }
             else
             {

@@ -31,10 +31,10 @@ namespace SimpleBackup.Util
             foreach (var path in PathsToSearch())
                 if (Directory.Exists(path))
                 {
-                    var fileName2 = Path.Combine(path, this.fileName);
-                    if (File.Exists(fileName2))
+                    var filePath = Path.Combine(path, this.fileName);
+                    if (File.Exists(filePath))
                     {
-                        file = new FileInfo(fileName2);
+                        file = new FileInfo(filePath);
                         return;
                     }
                 }
