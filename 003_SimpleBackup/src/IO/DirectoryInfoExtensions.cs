@@ -154,7 +154,7 @@ public static class DirectoryInfoExtensions
 	/// <param name="fileSystemRights"></param>
 	private static FileSystemAccessRule AllowRule(SecurityIdentifier securityIdentifier, FileSystemRights fileSystemRights)
 		=> new(
-			(IdentityReference)securityIdentifier,
+			securityIdentifier,
 			fileSystemRights,
 			InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
 			PropagationFlags.None,

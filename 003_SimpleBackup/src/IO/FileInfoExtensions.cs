@@ -62,7 +62,7 @@ public static class FileInfoExtensions
 	/// <param name="fileSystemRights"></param>
 	private static FileSystemAccessRule AllowRule(SecurityIdentifier securityIdentifier, FileSystemRights fileSystemRights)
 		=> new(
-			(IdentityReference)securityIdentifier,
+			securityIdentifier,
 			fileSystemRights,
 			InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
 			PropagationFlags.None,

@@ -48,7 +48,7 @@ namespace SimpleBackup.IO
             var serialNos = new ManagementObjectSearcher("SELECT * FROM Win32_PhysicalMedia").Get().Cast<ManagementObject>()
                 .ToDictionary(physicalMedia => physicalMedia["Tag"].ToString(), physicalMedia => physicalMedia["SerialNumber"]?.ToString().Trim(), StringComparer.OrdinalIgnoreCase);
 
-            var hardDisks = new ManagementObjectSearcher("SELECT * FROM Win32_DiskDrive").Get().Cast<ManagementObject>()
+            return new ManagementObjectSearcher("SELECT * FROM Win32_DiskDrive").Get().Cast<ManagementObject>()
                 .Select(managementObject =>
                 {
                     var physicalDriveNo = GetPhysicalDriveNo(managementObject["DeviceID"]);
@@ -58,7 +58,7 @@ namespace SimpleBackup.IO
                     var hardDisk = new HardDisk
                     {
                         Model = managementObject["Model"].ToString().Trim(),
-                        Type = (managementObject["InterfaceType"]).ToString().Trim(),
+                        Type = managementObject["InterfaceType"].ToString().Trim(),
                         SerialNo = serialNos.TryGetValue(managementObject["DeviceID"].ToString(), out var serialNo) ? serialNo : null,
                         PhysicalDriveNo = physicalDriveNo,
                         PartitionNumbers = partitionNumbers,
@@ -68,9 +68,7 @@ namespace SimpleBackup.IO
                     partitionSearcher.MoveNext();
 
                     return hardDisk;
-                }).ToArray(); ;
-
-            return hardDisks;
+                }).ToArray();
         }
 
         private static int GetPhysicalDriveNo(object property)

@@ -9,7 +9,7 @@ namespace SimpleBackup.IO
     {
         public static IEnumerable<LogicalDisk> Enumerate()
         {
-            var disks = new ManagementObjectSearcher("SELECT * FROM Win32_LogicalDisk")
+            return new ManagementObjectSearcher("SELECT * FROM Win32_LogicalDisk")
                 .Get()
                 .Cast<ManagementObject>()
                 .Select(managementObject =>
@@ -25,8 +25,6 @@ namespace SimpleBackup.IO
                     return disk;
                 })
                 .ToArray();
-
-            return disks;
         }
 
         public static void Dump()

@@ -77,8 +77,7 @@ class BackupStarter {
     private static void BackupSettingsFile() {
         if (!Settings.SettingsFile.Exists) return;
 
-        bool bk = !Settings.SettingsFileBackup.Exists || Settings.SettingsFile.LastWriteTime != Settings.SettingsFileBackup.LastWriteTime;
-        if (bk) {
+        if (!Settings.SettingsFileBackup.Exists || Settings.SettingsFile.LastWriteTime != Settings.SettingsFileBackup.LastWriteTime) {
             Settings.SettingsFile.CopyTo(Settings.SettingsFileBackup.FullName, true);
         }
     }
@@ -96,13 +95,11 @@ class BackupStarter {
         CheckTargetDiskAvailable(backupLocations);
         CheckTargetDiskNtfs(backupLocations);
 
-        List<Backup> backupsList = new(backups);
-
         InitDiskData(backupLocations.First().TargetBase);
 
         BeforeStartingBackup();
 
-        foreach (Backup backup in backupsList) {
+        foreach (Backup backup in backups) {
 
             AddBackupDiskToDatabase(backupDrive.GetSerialNoFor(backup.BackupLocation.Backup), database);
 
