@@ -11,7 +11,6 @@ using SimpleBackup.Data;
 using SimpleBackup.Init;
 using SimpleBackup.Util;
 using SimpleBackup.Viewer.Properties;
-using System.ComponentModel;
 using System.Drawing;
 using System.Reflection;
 
@@ -142,10 +141,10 @@ public partial class MainForm : Form
 
     private void CloseOrShowNormalWhenFinished()
     {
-        var w = status.State;
+        var state = status.State;
         // Only the Running to Finished edge counts, so close or restore happens once, not on every
         // later tick.
-        bool anyFinished = this.lastBackupState == BackupState.Running && w == BackupState.Finished;
+        bool anyFinished = this.lastBackupState == BackupState.Running && state == BackupState.Finished;
         if (anyFinished)
         {
             if (this.closeWhenFinished)
@@ -158,7 +157,7 @@ public partial class MainForm : Form
             }
         }
 
-        this.lastBackupState = w;
+        this.lastBackupState = state;
     }
 
     private void ErrorsToFile(FileInfo errorsFile)
@@ -287,7 +286,6 @@ public partial class MainForm : Form
         {
             try
             {
-                ComponentResourceManager resources = new(typeof(MainForm));
                 // The window and the tray always get the same icon for a state.
                 switch (value)
                 {
