@@ -1,5 +1,5 @@
 // .NET APIs that the code calls and .NET Framework 4.8 lacks, supplied as C# 14 extension members
-// (linked into SimpleBackup; the viewer and the tests see them through InternalsVisibleTo).
+// (part of SimpleBackup; the viewer and the tests see them through InternalsVisibleTo).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
