@@ -36,9 +36,9 @@ public class DriveInfo2
 		Marshal.FreeCoTaskMem(pidl);
 		if (ret == 0)
 		{
-			var s = Marshal.PtrToStringUni(pszString);
+			var label = Marshal.PtrToStringUni(pszString);
 			Marshal.FreeCoTaskMem(pszString);
-			return s;
+			return label;
 		}
 
 		return null;

@@ -220,7 +220,6 @@ public class CommandLineBackupOptions
         argumentParser.Parse(arguments, options);
         
         VerifyOptions();
-        return;
     }
 
     private void VerifyOptions()

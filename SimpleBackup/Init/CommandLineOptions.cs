@@ -16,6 +16,5 @@ public class CommandLineOptions
         var argumentParser = new ArgumentParser { ExceptionOnUnknownOption = false };
         var arguments = new Arguments { AsArray = args };
         argumentParser.Parse(arguments, options);
-        return;
     }
 }

@@ -35,8 +35,8 @@ namespace SimpleBackup.Util
         {
             // Expects the token to be a JSON string. The value is parsed with long.Parse, which
             // uses the current culture and accepts its group separators.
-            string str = (string)serializer.Deserialize(reader)!;
-            return Convert.ChangeType(long.Parse(str, System.Globalization.NumberStyles.Number), objectType);
+            string text = (string)serializer.Deserialize(reader)!;
+            return Convert.ChangeType(long.Parse(text, System.Globalization.NumberStyles.Number), objectType);
         }
 
         /// <summary>
@@ -47,10 +47,10 @@ namespace SimpleBackup.Util
         /// <param name="value">Either int or long</param>
         public override void WriteJson(JsonWriter writer, object? value, JsonSerializer serializer)
         {
-            long l = Convert.ToInt64(value);
+            long number = Convert.ToInt64(value);
             // The "n0" format adds group separators and no decimals, so 1234567 is written as
             // "1,234,567" under en-US.
-            serializer.Serialize(writer, l.ToString("n0"));
+            serializer.Serialize(writer, number.ToString("n0"));
         }
     }
 }
